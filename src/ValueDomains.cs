@@ -151,10 +151,13 @@ internal static class ValueDomains
             }
         }
         catch { }
-        // The lists are replaced only after the scan, so readers see either the old lists or the
-        // complete new ones, never a half-filled set; a missing folder leaves every list empty.
-        CountryCodes = [.. cc]; CountryNames = [.. cn]; StateCodes = [.. sc];
-        StateNames = [.. sn]; IcaoRegionCodes = [.. ic]; Cycles = [.. pc];
+        finally
+        {
+            // The lists are replaced only after the scan, so readers see either the old lists or the
+            // complete new ones, never a half-filled set; a missing folder leaves every list empty.
+            CountryCodes = [.. cc]; CountryNames = [.. cn]; StateCodes = [.. sc];
+            StateNames = [.. sn]; IcaoRegionCodes = [.. ic]; Cycles = [.. pc];
+        }
     }
 
     private static void Collect(System.Text.Json.Nodes.JsonObject airport, string key, SortedSet<string> target)

@@ -47,7 +47,7 @@ public class JsonPropertyBagTests
         Assert.Equal(typeof(string), rows["name"].PropertyType);
         Assert.Equal("1,x", rows["fuel_types"].GetValue(null));
 
-        foreach (var (text, stored) in new[] { ("true", "true"), ("5", "5"), ("2.5", "2.5"), ("B", "\"B\"") })
+        foreach (var (text, stored) in new[] { ("true", "true"), ("5", "5"), (2.5.ToString(), "2.5"), ("B", "\"B\"") })
         {
             rows["name"].SetValue(null, text);
             Assert.Equal(stored, json["name"]!.ToJsonString());

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Drawing.Design;
+using System.Globalization;
 using System.Text.Json.Nodes;
 
 namespace ChartManager;
@@ -111,11 +112,11 @@ internal sealed class JsonPropertyBag : ICustomTypeDescriptor
             if (owner[key] is JsonValue)
             {
                 // A scalar is retyped from the text in the order bool, int, double, string, so "5"
-                // entered into a string field is stored as the number 5. Parsing uses the current
-                // culture.
+                // entered into a string field is stored as the number 5. Parsing uses the invariant
+                // culture, as the grid shows numbers in JSON form.
                 if (bool.TryParse(text, out bool b)) owner[key] = b;
-                else if (int.TryParse(text, out int i)) owner[key] = i;
-                else if (double.TryParse(text, out double d)) owner[key] = d;
+                else if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) owner[key] = i;
+                else if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double d)) owner[key] = d;
                 else owner[key] = text;
             }
             else if (owner[key] is JsonArray)

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Drawing.Design;
+using System.Globalization;
 using System.Text.Json.Nodes;
 using System.Windows.Forms.Design;
 
@@ -47,11 +48,18 @@ public class JsonPropertyBagTests
         Assert.Equal(typeof(string), rows["name"].PropertyType);
         Assert.Equal("1,x", rows["fuel_types"].GetValue(null));
 
-        foreach (var (text, stored) in new[] { ("true", "true"), ("5", "5"), (2.5.ToString(), "2.5"), ("B", "\"B\"") })
+        // The grid shows numbers as JSON text, so a comma-decimal culture must read "2.5" back unchanged.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new("de-DE");
+        try
         {
-            rows["name"].SetValue(null, text);
-            Assert.Equal(stored, json["name"]!.ToJsonString());
+            foreach (var (text, stored) in new[] { ("true", "true"), ("5", "5"), ("2.5", "2.5"), ("B", "\"B\"") })
+            {
+                rows["name"].SetValue(null, text);
+                Assert.Equal(stored, json["name"]!.ToJsonString());
+            }
         }
+        finally { CultureInfo.CurrentCulture = culture; }
         rows["fuel_types"].SetValue(null, " JET , ,Mogas ");
         Assert.Equal("""["JET","Mogas"]""", json["fuel_types"]!.ToJsonString());
         rows["notes"].SetValue(null, "  ");

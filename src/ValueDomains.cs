@@ -1,3 +1,5 @@
+using System.Text.Json.Nodes;
+
 namespace ChartManager;
 
 internal static class ValueDomains
@@ -76,7 +78,7 @@ internal static class ValueDomains
     public static bool IsMultiValueAirportField(string key) => key is "fuel_types" or "oxygen" or "repairs";
     public static bool IsExclusiveAirportField(string key) => key is "airport_type" or "datum_code";
 
-    public static List<string> FromCharts(System.Text.Json.Nodes.JsonArray? charts, string key)
+    public static List<string> FromCharts(JsonArray? charts, string key)
     {
         List<string> result = [];
         if (charts is null) return result;
@@ -87,12 +89,12 @@ internal static class ValueDomains
             // spelling met.
             if (!string.IsNullOrWhiteSpace(value) && seen.Add(value)) result.Add(value);
         }
-        foreach (System.Text.Json.Nodes.JsonObject? airport in charts.OfType<System.Text.Json.Nodes.JsonObject>())
+        foreach (var airport in charts.OfType<JsonObject>())
         {
             var node = airport[key];
             // Array-valued fields, such as multi-value fuel entries, contribute each element
             // separately.
-            if (node is System.Text.Json.Nodes.JsonArray values)
+            if (node is JsonArray values)
                 foreach (var item in values) Add(item?.ToString());
             else Add(node?.ToString());
         }
@@ -138,11 +140,11 @@ internal static class ValueDomains
                 // pass, so at most maxFiles files are parsed; the clock is checked only between
                 // files, so one slow file can overrun the limit.
                 if (count++ >= maxFiles || sw.ElapsedMilliseconds > maxMilliseconds) break;
-                System.Text.Json.Nodes.JsonObject? airport;
+                JsonObject? airport;
                 // Unreadable or malformed files are skipped one by one so a single bad file does
                 // not end the scan; a valid JSON array or scalar yields null here and is skipped
                 // too.
-                try { airport = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file)) as System.Text.Json.Nodes.JsonObject; }
+                try { airport = JsonNode.Parse(File.ReadAllText(file)) as JsonObject; }
                 catch { continue; }
                 if (airport is null) continue;
                 Collect(airport, "country_code", cc); Collect(airport, "country_name", cn);
@@ -160,7 +162,7 @@ internal static class ValueDomains
         }
     }
 
-    private static void Collect(System.Text.Json.Nodes.JsonObject airport, string key, SortedSet<string> target)
+    private static void Collect(JsonObject airport, string key, SortedSet<string> target)
     {
         // Non-string values such as numbers are kept in their JSON text form.
         string? v = airport[key]?.ToString();

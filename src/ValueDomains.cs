@@ -123,12 +123,12 @@ internal static class ValueDomains
     {
         // Sorted sets give case-insensitive deduplication and ordering, so "us" and "US" collapse
         // to whichever was seen first.
-        SortedSet<string> cc = new(StringComparer.OrdinalIgnoreCase);
-        SortedSet<string> cn = new(StringComparer.OrdinalIgnoreCase);
-        SortedSet<string> sc = new(StringComparer.OrdinalIgnoreCase);
-        SortedSet<string> sn = new(StringComparer.OrdinalIgnoreCase);
-        SortedSet<string> ic = new(StringComparer.OrdinalIgnoreCase);
-        SortedSet<string> pc = new(StringComparer.OrdinalIgnoreCase);
+        SortedSet<string> countryCodes = new(StringComparer.OrdinalIgnoreCase);
+        SortedSet<string> countryNames = new(StringComparer.OrdinalIgnoreCase);
+        SortedSet<string> stateCodes = new(StringComparer.OrdinalIgnoreCase);
+        SortedSet<string> stateNames = new(StringComparer.OrdinalIgnoreCase);
+        SortedSet<string> icaoRegionCodes = new(StringComparer.OrdinalIgnoreCase);
+        SortedSet<string> cycles = new(StringComparer.OrdinalIgnoreCase);
         try
         {
             if (!Directory.Exists(airportsPath)) return;
@@ -147,9 +147,9 @@ internal static class ValueDomains
                 try { airport = JsonNode.Parse(File.ReadAllText(file)) as JsonObject; }
                 catch { continue; }
                 if (airport is null) continue;
-                Collect(airport, "country_code", cc); Collect(airport, "country_name", cn);
-                Collect(airport, "state_province_code", sc); Collect(airport, "state_province_name", sn);
-                Collect(airport, "icao_code", ic); Collect(airport, "parsed_cycle", pc);
+                Collect(airport, "country_code", countryCodes); Collect(airport, "country_name", countryNames);
+                Collect(airport, "state_province_code", stateCodes); Collect(airport, "state_province_name", stateNames);
+                Collect(airport, "icao_code", icaoRegionCodes); Collect(airport, "parsed_cycle", cycles);
             }
         }
         catch { }
@@ -157,8 +157,8 @@ internal static class ValueDomains
         {
             // The lists are replaced only after the scan, so readers see either the old lists or the
             // complete new ones, never a half-filled set; a missing folder leaves every list empty.
-            CountryCodes = [.. cc]; CountryNames = [.. cn]; StateCodes = [.. sc];
-            StateNames = [.. sn]; IcaoRegionCodes = [.. ic]; Cycles = [.. pc];
+            CountryCodes = [.. countryCodes]; CountryNames = [.. countryNames]; StateCodes = [.. stateCodes];
+            StateNames = [.. stateNames]; IcaoRegionCodes = [.. icaoRegionCodes]; Cycles = [.. cycles];
         }
     }
 
